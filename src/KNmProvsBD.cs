@@ -90,10 +90,9 @@ namespace KNmProvsBD
             }
             catch (System.TimeoutException ex)
             {
+                // The server may already have applied the delta, so it is not sent again.
                 InicializaServer();
-                pDataOUT = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (pDataOUT == null) return DBNull.Value; 
-                else return pDataOUT;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -181,8 +180,7 @@ namespace KNmProvsBD
             catch (System.TimeoutException ex)
             {
                 // On timeout only the exception type name and the fixed inactivity message are
-                // reported, with no retry. This differs from AS_ApplyUpdates and AS_GetRecords,
-                // which retry.
+                // reported, with no retry. This differs from AS_GetRecords, which retries.
                 throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
@@ -546,11 +544,9 @@ namespace KNmProvsBD
             }
             catch (System.TimeoutException ex)
             {
+                // The statement may still be running on the server, so it is not sent again.
                 InicializaServer();
-                object[] PDataIn = (object[])pDataIN;
-                I = com.EjecutarSQL(PDataIn, out pDataOut, out pStError);
-                pDataOUT = pDataOut;
-                return I;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -562,13 +558,14 @@ namespace KNmProvsBD
 
 
         /// <summary>
-        /// Each call replaces the channel with a new one from the discovery wrapper. The previous
-        /// channel is not closed here, and any login made on it does not carry over.
+        /// Each call aborts the previous channel and replaces it with a new one from the discovery
+        /// wrapper. Any login made on the previous channel does not carry over.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null) ((IClientChannel)com).Abort();
 
             // The two values are passed unchanged to the wrapper. Their meaning depends on
             // ValreviaDiscovery.ServiceWrapper.

@@ -147,10 +147,13 @@ public class KNmProvsTests : IDisposable
     {
         Login(new object[] { "ana" });
         Reiniciar();
+        // Mono reports the lost connection as a timeout, after which no update or statement is resent.
+        Assert.Throws<COMException>(() => prov.AS_ApplyUpdates("Ventas", "uno", 0, out n, ref owner));
         Assert.Equal(DBNull.Value, prov.AS_ApplyUpdates("Ventas", "uno", 0, out n, ref owner));
         Reiniciar();
         Assert.Equal(new object[] { "uno" }, Registros("Ventas"));
         Reiniciar();
+        Assert.Throws<COMException>(() => prov.EjecutarSQL(new object[] { "select 1" }, out datos, out error));
         Assert.Equal(0, prov.EjecutarSQL(new object[] { "select 1" }, out datos, out error));
     }
 
