@@ -114,7 +114,7 @@ namespace KNmProvsBD
             else
             {
                 Data = new object[1];
-                Data[0] = (object)Params;
+                Data[0] = Params;
             }
             object pDataOUT;
 
@@ -462,8 +462,7 @@ namespace KNmProvsBD
             try
             {
                 object[] PDataIn = (object[])pDataIN;
-                int i = com.GenerarRMT(PDataIn);
-                return i;
+                return com.GenerarRMT(PDataIn);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -569,8 +568,7 @@ namespace KNmProvsBD
 
             // The two values are passed unchanged to the wrapper. Their meaning depends on
             // ValreviaDiscovery.ServiceWrapper.
-            ValreviaDiscovery.ServiceWrapper<ServiceReference.IProviderContract> channelFactory = new ValreviaDiscovery.ServiceWrapper<KNmProvsBD.ServiceReference.IProviderContract>(valueA, valueB);
-            com = channelFactory.Channel;
+            com = new ValreviaDiscovery.ServiceWrapper<ServiceReference.IProviderContract>(valueA, valueB).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
