@@ -517,14 +517,13 @@ namespace KNmProvsBD
 
         public Int32 EjecutarSQL(object pDataIN, out object pDataOUT,  out string pStError)
         {
-            object[] pDataOut;
-            object[] pRPdataOUT;
+            object[] pDataOUTLoc;
             Int32 I;
             try
             {
                 object[] PDataIn = (object[])pDataIN;
-                I = com.EjecutarSQL(PDataIn, out pRPdataOUT, out pStError);
-                pDataOUT = pRPdataOUT;
+                I = com.EjecutarSQL(PDataIn, out pDataOUTLoc, out pStError);
+                pDataOUT = pDataOUTLoc;
                 return I;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -537,8 +536,8 @@ namespace KNmProvsBD
                 // the variable from the try block is out of scope.
                 InicializaServer();
                 object[] PDataIn = (object[])pDataIN;
-                I = com.EjecutarSQL(PDataIn, out pDataOut, out pStError);
-                pDataOUT = pDataOut;
+                I = com.EjecutarSQL(PDataIn, out pDataOUTLoc, out pStError);
+                pDataOUT = pDataOUTLoc;
                 return I;
             }
             catch (System.TimeoutException ex)
